@@ -909,6 +909,7 @@ namespace dorvaZa
                 if (init == null)
                 {
                     this.Close();
+                    return;
                 }
 
                 var benutzer = login.get_Benuzter(init);
@@ -916,12 +917,14 @@ namespace dorvaZa
                 {
                     MessageBox.Show(this, Properties.Resources.ONLY_VALID_USER_ADMIN, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     this.Close();
+                    return;
                 }
 
                 if (!LizenzHelper.IsTseLicensed())
                 {
                     MessageBox.Show(this, Properties.Resources.NO_TSE_LICENSE, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     this.Close();
+                    return;
                 }
 
                 try
