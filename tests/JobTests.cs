@@ -19,8 +19,7 @@ namespace dorvaZa.Tests
         [Fact]
         public void Start_OnlyAdminGetsToTheLicenceCheckWhichRefuses()
         {
-            Starten();
-            Form.Dispose();
+            DialogeBeantworten();
             foreach (var benutzer in new[] { "KASSE1", "admin" })
             {
                 Eingaben.Enqueue(benutzer);

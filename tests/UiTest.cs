@@ -66,7 +66,7 @@ namespace dorvaZa.Tests
         /// </summary>
         protected void Starten()
         {
-            _timer.Start();
+            DialogeBeantworten();
             Form = new Form1();
             Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), Form, typeof(Form1).GetMethod("Form1_Load", BindingFlags.NonPublic | BindingFlags.Instance));
             var gezeigt = false;
@@ -74,6 +74,8 @@ namespace dorvaZa.Tests
             Form.Show();
             Warten(() => gezeigt);
         }
+
+        protected void DialogeBeantworten() => _timer.Start();
 
         protected void Warten(Func<bool> bedingung)
         {

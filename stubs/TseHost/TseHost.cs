@@ -155,7 +155,7 @@ namespace TseHost
                     }
                 }
             }
-            catch (IOException)
+            catch (Exception)
             {
             }
         }

@@ -74,6 +74,7 @@ namespace ALVEDOR.Basics.Controls.bnNETForm
         {
             if (this.bnShowInfoPanel && !this.pnlInfo.Visible)
             {
+                this.lblStatus.Anchor = AnchorStyles.Top | AnchorStyles.Left;
                 this.lblStatus.Location = new Point(this.pbStatus.Right + 8, 9);
                 this.pnlInfo.Controls.Add(this.lblStatus);
                 foreach (Control control in this.Controls)
