@@ -35,22 +35,19 @@ namespace ALVEDOR.Journale.Kasse.bnNETTseInterface.Api
 
         private string _tseIp;
         private string _deviceName;
+        private bool _oeffnenFehlerBehalten;
         private string _oeffnenFehler;
 
         /// <summary>
-        /// With geraetSofortOeffnen the device is opened at once; when that fails, every call of
+        /// With oeffnenFehlerBehalten, once the device could not be opened, every further call of
         /// this instance fails at once with the same reason instead of trying again.
         /// </summary>
-        public void InitApi(string tseIp, string deviceName, bool geraetSofortOeffnen)
+        public void InitApi(string tseIp, string deviceName, bool oeffnenFehlerBehalten)
         {
             _tseIp = tseIp;
             _deviceName = deviceName;
+            _oeffnenFehlerBehalten = oeffnenFehlerBehalten;
             _oeffnenFehler = null;
-            if (geraetSofortOeffnen)
-            {
-                var antwort = Aufrufen(null, null);
-                _oeffnenFehler = Ok(antwort) ? null : antwort.result;
-            }
         }
 
         public Task<StorageInfo> GetStorageInfo() => Task.Run(() => Ausgabe<StorageInfo>(Aufrufen("GetStorageInfo", null)));
@@ -166,21 +163,22 @@ namespace ALVEDOR.Journale.Kasse.bnNETTseInterface.Api
         }
 
         /// <summary>
-        /// One connection: open the device, run the function (none: only open), close the device.
-        /// A failure comes back as the answer's result, never as an exception.
+        /// One connection: open the device, run the function, close the device. A failure comes
+        /// back as the answer's result, never as an exception.
         /// </summary>
         private TseResponse Aufrufen(string function, object input)
         {
             if (_oeffnenFehler != null)
                 return new TseResponse { result = _oeffnenFehler };
 
+            var geoeffnet = false;
             try
             {
                 using (var client = new TcpClient())
                 {
                     int.TryParse(ConfigurationManager.AppSettings["TsePort"], out var port);
                     if (!client.ConnectAsync(_tseIp, port > 0 ? port : 8009).Wait(VerbindungsTimeoutMs))
-                        return new TseResponse { result = NichtErreichbar };
+                        return OeffnenFehlgeschlagen(NichtErreichbar);
 
                     client.ReceiveTimeout = AntwortTimeoutMs;
                     var stream = new BufferedStream(client.GetStream());
@@ -188,31 +186,25 @@ namespace ALVEDOR.Journale.Kasse.bnNETTseInterface.Api
 
                     var code = (string)Senden(stream, new XElement("open_device", new XElement("device_id", _deviceName), new XElement("data", new XElement("type", "type_storage")))).Element("code");
                     if (code != "OK")
-                        return new TseResponse { result = code };
+                        return OeffnenFehlgeschlagen(code);
 
-                    var antwort = new TseResponse { result = ExecutionOk };
-                    if (function != null)
+                    geoeffnet = true;
+                    var request = new JObject
                     {
-                        var request = new JObject
-                        {
-                            ["storage"] = new JObject { ["type"] = "TSE", ["vendor"] = "TSE1" },
-                            ["function"] = function,
-                            ["input"] = JObject.FromObject(input ?? new object()),
-                            ["compress"] = new JObject { ["required"] = false, ["type"] = string.Empty }
-                        };
-                        var data = Senden(stream, new XElement("device_data", new XElement("device_id", _deviceName), new XElement("data",
-                            new XElement("type", "operate"), new XElement("timeout", AntwortTimeoutMs), new XElement("requestdata", request.ToString())))).Element("data");
-                        var resultdata = (string)data?.Element("resultdata");
-                        if (string.IsNullOrEmpty(resultdata))
-                        {
-                            antwort.result = (string)data?.Element("code");
-                        }
-                        else
-                        {
-                            var json = JObject.Parse(resultdata);
-                            antwort.result = (string)json["result"];
-                            antwort.output = json["output"] as JObject;
-                        }
+                        ["storage"] = new JObject { ["type"] = "TSE", ["vendor"] = "TSE1" },
+                        ["function"] = function,
+                        ["input"] = JObject.FromObject(input ?? new object()),
+                        ["compress"] = new JObject { ["required"] = false, ["type"] = string.Empty }
+                    };
+                    var data = Senden(stream, new XElement("device_data", new XElement("device_id", _deviceName), new XElement("data",
+                        new XElement("type", "operate"), new XElement("timeout", AntwortTimeoutMs), new XElement("requestdata", request.ToString())))).Element("data");
+                    var resultdata = (string)data?.Element("resultdata");
+                    var antwort = new TseResponse { result = (string)data?.Element("code") };
+                    if (!string.IsNullOrEmpty(resultdata))
+                    {
+                        var json = JObject.Parse(resultdata);
+                        antwort.result = (string)json["result"];
+                        antwort.output = json["output"] as JObject;
                     }
 
                     Senden(stream, new XElement("close_device", new XElement("device_id", _deviceName)));
@@ -221,8 +213,16 @@ namespace ALVEDOR.Journale.Kasse.bnNETTseInterface.Api
             }
             catch (Exception)
             {
-                return new TseResponse { result = NichtErreichbar };
+                return geoeffnet ? new TseResponse { result = NichtErreichbar } : OeffnenFehlgeschlagen(NichtErreichbar);
             }
+        }
+
+        private TseResponse OeffnenFehlgeschlagen(string grund)
+        {
+            if (_oeffnenFehlerBehalten)
+                _oeffnenFehler = grund;
+
+            return new TseResponse { result = grund };
         }
 
         private static XElement Senden(Stream stream, XElement nachricht)
