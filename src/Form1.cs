@@ -182,8 +182,11 @@ namespace dorvaZa
                     {
                         MessageBox.Show(this, Properties.Resources.TSE_COULD_NOT_BE_INITIALIZED, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         // Clearing the PINs keeps config entries from holding PINs for a setup the
-                        // TSE rejected.
+                        // TSE rejected; the first login is not tried then.
                         _tseConfigManager.ClearPinsByIpAdress(tseIp, deviceName);
+                        LoadTses();
+                        HideProgressBar();
+                        return;
                     }
 
                     var wFlowErrorCode = tseApi.DoFirstLoginAndSetSecret(adminPin).GetAwaiter().GetResult();
@@ -273,12 +276,12 @@ namespace dorvaZa
                         else
                         {
                             MessageBox.Show(this, Properties.Resources.TSE_DECOMISSIONED_SUCCESSFULLY, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        }
 
-                        // Stored PINs are removed once the disable call has returned.
-                        if (!_tseConfigManager.ClearPinsByIpAdress(tseIp, deviceName))
-                        {
-                            MessageBox.Show(this, Properties.Resources.TSE_PINS_COULD_NOT_BE_DELETED, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            // Stored PINs are removed only once the TSE is disabled.
+                            if (!_tseConfigManager.ClearPinsByIpAdress(tseIp, deviceName))
+                            {
+                                MessageBox.Show(this, Properties.Resources.TSE_PINS_COULD_NOT_BE_DELETED, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            }
                         }
 
                         LoadTses();
@@ -382,12 +385,12 @@ namespace dorvaZa
             }
             else if (string.Equals(status, "initialisiert", StringComparison.CurrentCultureIgnoreCase))
             {
-                var timeAdminPinInput = Microsoft.VisualBasic.Interaction.InputBox("Bitte geben Sie Ihren 5-stelligen Admin-PIN ein: ", this.Text);
+                var timeAdminPinInput = Microsoft.VisualBasic.Interaction.InputBox("Bitte geben Sie Ihren 5-stelligen TimeAdmin-PIN ein: ", this.Text);
                 var timeAdminPinFromDb = HashHelper.DecryptPin(_tseConfigManager.GetZuordnungByIpAdress(tseIp, deviceName).Value?.Pins?.TimeAdminPin);
 
                 if (!string.Equals(timeAdminPinFromDb, timeAdminPinInput))
                 {
-                    MessageBox.Show(this, Properties.Resources.ADMIN_PIN_FALSE, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(this, Properties.Resources.TIME_ADMIN_PIN_FALSE, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 else
                 {
@@ -407,6 +410,7 @@ namespace dorvaZa
 
                         if (exportResult.Key != ExportErrorCode.NoError)
                         {
+                            HideProgressBar();
                             MessageBox.Show(this, string.Format(Properties.Resources.TSE_EXPORT_FAILED, exportResult.Key.ToString()), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
                         else
@@ -541,7 +545,10 @@ namespace dorvaZa
 
                 // A failed client-list query returns before the config is touched.
                 if (registeredClients == null)
+                {
+                    HideProgressBar();
                     return;
+                }
 
                 foreach (var client in registeredClients.registeredClientIdList)
                 {
@@ -746,7 +753,11 @@ namespace dorvaZa
             {
                 var adminPin = this._tseConfigManager.GetZuordnungByIpAdress(tseIp, newDeviceName).Value?.Pins?.AdminPin;
                 if (!IsAuthorizedExtended(ref adminPin))
+                {
+                    // Not authorised: the config keeps the old device name.
+                    _tseConfigManager.ChangeDeviceNameForTse(tseIp, newDeviceName, oldDeviceName);
                     return;
+                }
 
                 ShowProgressBar("Ordne neuen PC der TSE zu...");
 

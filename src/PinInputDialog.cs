@@ -85,8 +85,8 @@ public class PinInputDialog : clsBnNETForm
             }
             else
             {
-                // On failure the dialog stays open with its input, DialogResult stays Cancel, and
-                // no message is shown here.
+                // On failure the dialog stays open with its input and DialogResult stays Cancel.
+                MessageBox.Show(this, Properties.Resources.PINS_COULD_NOT_BE_SET, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 

@@ -20,7 +20,7 @@ namespace dorvaZa.Tests
         public void Start_OnlyAdminGetsToTheLicenceCheckWhichRefuses()
         {
             DialogeBeantworten();
-            foreach (var benutzer in new[] { "KASSE1", "admin" })
+            foreach (var benutzer in new[] { string.Empty, "KASSE1", "admin" })
             {
                 Eingaben.Enqueue(benutzer);
                 var form = new Form1();
@@ -127,6 +127,22 @@ namespace dorvaZa.Tests
         }
 
         [Fact]
+        public void Deactivate_KeepsThePinsWhenTheTseIsNotReached()
+        {
+            InitialisierteTse();
+            Eintrag(-1);
+            Starten();
+            Eingaben.Enqueue("12345");
+            HostBeenden();
+
+            Klick("btnDeactivate");
+
+            Assert.Equal(new[] { Resources.SAFETY_MESSAGE, Resources.SAFETY_MESSAGE_2, Resources.TSE_COULD_NOT_BE_DECOMMISSIONED }, Meldungen);
+            Assert.Equal("INITIALIZED", Tse().state);
+            Assert.Equal("12345", HashHelper.DecryptPin(Konfig.GetZuordnungByIpAdress(Ip, Pc).Value.Pins.AdminPin));
+        }
+
+        [Fact]
         public void Unassign_DeregistersTheRegisterClient()
         {
             InitialisierteTse(g => g.registeredClients.AddRange(new[] { "12345-3", "12345-4" }));
@@ -148,12 +164,14 @@ namespace dorvaZa.Tests
             InitialisierteTse();
             Eintrag(-1);
             Starten();
+            Eingaben.Enqueue("12345");
             Eingaben.Enqueue("54321");
             Exportdatei = Path.Combine(Ordner, "export.tar");
 
             Klick("btnExport");
+            Klick("btnExport");
 
-            Assert.Equal(new[] { Resources.TSE_EXPORT_SUCCESSUL }, Meldungen);
+            Assert.Equal(new[] { Resources.TIME_ADMIN_PIN_FALSE, Resources.TSE_EXPORT_SUCCESSUL }, Meldungen);
             var tar = Process.Start(new ProcessStartInfo("tar", $"-tf {Exportdatei}") { RedirectStandardOutput = true, UseShellExecute = false });
             Assert.Contains("Log-000001_SetUp.json", tar.StandardOutput.ReadToEnd());
             tar.WaitForExit();
@@ -236,11 +254,14 @@ namespace dorvaZa.Tests
             Eintrag(-1, deviceName: "ALTERPC");
             Starten();
             Assert.Equal("Nicht erreichbar", Zelle(1, "erreichbarkeit"));
+            Eingaben.Enqueue("99999");
+            Klick("btnAssignKassenPC");
+            Assert.NotNull(Konfig.GetZuordnungByIpAdress(Ip, "ALTERPC").Value);
             Eingaben.Enqueue("12345");
 
             Klick("btnAssignKassenPC");
 
-            Assert.Equal(new[] { Resources.SAFETY_MESSAGE_5 }, Meldungen);
+            Assert.Equal(new[] { Resources.SAFETY_MESSAGE_5, Resources.ADMIN_PIN_FALSE, Resources.SAFETY_MESSAGE_5 }, Meldungen);
             Assert.Equal($"{Pc}|Verbunden", Zelle(1, "deviceName") + "|" + Zelle(1, "erreichbarkeit"));
             Assert.NotNull(Konfig.GetZuordnungByIpAdress(Ip, Pc).Value);
             Assert.StartsWith("EPSON", Tse().registeredClients.Single());

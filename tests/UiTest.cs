@@ -77,6 +77,8 @@ namespace dorvaZa.Tests
 
         protected void DialogeBeantworten() => _timer.Start();
 
+        protected void HostBeenden() => _host.Stop();
+
         protected void Warten(Func<bool> bedingung)
         {
             var ende = DateTime.Now.AddSeconds(30);

@@ -155,6 +155,12 @@ namespace dorvaZa.Properties {
             }
         }
         
+        internal static string PINS_COULD_NOT_BE_SET {
+            get {
+                return ResourceManager.GetString("PINS_COULD_NOT_BE_SET", resourceCulture);
+            }
+        }
+        
         internal static string PINS_SUCCESSFULLY_SET {
             get {
                 return ResourceManager.GetString("PINS_SUCCESSFULLY_SET", resourceCulture);
