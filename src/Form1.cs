@@ -587,12 +587,12 @@ namespace dorvaZa
             var tseIp = row["tseIp"] as string;
             var deviceName = row["deviceName"] as string;
 
-            var z = _tseConfigManager.GetZuordnungByIpAdress(tseIp, deviceName);
+            var zuordnung = _tseConfigManager.GetZuordnungByIpAdress(tseIp, deviceName);
 
             if (!CheckAlvedorSupportCode())
                 return;
 
-            if (z.Value?.Pins != null && !string.IsNullOrEmpty(z.Value?.Pins?.AdminPin))
+            if (zuordnung.Value?.Pins != null && !string.IsNullOrEmpty(zuordnung.Value?.Pins?.AdminPin))
             {
                 MessageBox.Show(this, Properties.Resources.RECOVER_PINS_FAILED, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
@@ -644,12 +644,12 @@ namespace dorvaZa
             }
             else if (string.Equals(status, "initialisiert", StringComparison.CurrentCultureIgnoreCase))
             {
-                var z = _tseConfigManager.GetZuordnungByIpAdress(tseIp, deviceName);
-                var timeAdminPin = z.Value?.Pins?.TimeAdminPin;
+                var zuordnung = _tseConfigManager.GetZuordnungByIpAdress(tseIp, deviceName);
+                var timeAdminPin = zuordnung.Value?.Pins?.TimeAdminPin;
                 if (!IsAuthorizedExtendedTimeAdmin(ref timeAdminPin))
                     return;
 
-                var kId = z.Key;
+                var kId = zuordnung.Key;
                 // Key -1 means the TSE has no register, so the admin must name one. The default
                 // "-1" is rejected explicitly, and a cancelled or non-numeric entry makes
                 // int.Parse throw; both paths abort.
@@ -1039,11 +1039,11 @@ namespace dorvaZa
                         MessageBox.Show(this, Properties.Resources.TSE_NEEDS_SELFTEST, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         this.ShowProgressBar("TSE Selbsttest läuft... \nBitte warten Sie.");
 
-                        var dieTseIstRatzFatz = DoTseSelfTest(tseIp, deviceName);
+                        var selbsttestErfolgreich = DoTseSelfTest(tseIp, deviceName);
 
                         this.HideProgressBar();
 
-                        if (dieTseIstRatzFatz)
+                        if (selbsttestErfolgreich)
                         {
                             MessageBox.Show(this, Properties.Resources.TSE_SELFTEST_SUCCESS, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
@@ -1312,9 +1312,9 @@ namespace dorvaZa
         /// <summary>
         /// A valid PIN has exactly five characters.
         /// </summary>
-        private bool PinIsValid(string timeAdminPin)
+        private bool PinIsValid(string pin)
         {
-            var result = timeAdminPin.Length == 5;
+            var result = pin.Length == 5;
 
             if (!result)
             {
