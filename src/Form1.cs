@@ -54,17 +54,17 @@ namespace dorvaZa
         /// </summary>
         private void Form1_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Shift && e.Control && e.Alt && e.KeyCode == System.Windows.Forms.Keys.P)
+            if (e.Shift && e.Control && e.Alt && e.KeyCode == Keys.P)
             {
                 this.btnResetPins.Visible = true;
             }
 
-            if (e.Shift && e.Control && e.Alt && e.KeyCode == System.Windows.Forms.Keys.B)
+            if (e.Shift && e.Control && e.Alt && e.KeyCode == Keys.B)
             {
                 this.btnRemoveAll.Visible = true;
             }
 
-            if (e.Shift && e.Control && e.Alt && e.KeyCode == System.Windows.Forms.Keys.T)
+            if (e.Shift && e.Control && e.Alt && e.KeyCode == Keys.T)
             {
                 this.btnFinishTransactions.Visible = true;
             }
@@ -87,15 +87,14 @@ namespace dorvaZa
 
             AddToConfigUnassigned(tseIp, deviceName);
 
-            StorageInfo storageInfo = null;
             var status = string.Empty;
-            var erreichbar = CheckErreichbarkeit(tseIp, deviceName, out storageInfo);
+            var erreichbar = CheckErreichbarkeit(tseIp, deviceName, out var storageInfo);
 
-            var serial = (storageInfo?.tseInformation?.serialNumber);
+            var serial = storageInfo?.tseInformation?.serialNumber;
 
             if (erreichbar && storageInfo != null)
             {
-                status = (TseHelper.IsTseInitialized(storageInfo) ? "initialisiert" : ("nicht initialisiert"));
+                status = TseHelper.IsTseInitialized(storageInfo) ? "initialisiert" : "nicht initialisiert";
                 _tseConfigManager.AddSerialNoToZuordnungByIp(tseIp, serial, deviceName);
             }
 
@@ -729,14 +728,11 @@ namespace dorvaZa
             if (result == DialogResult.No) return;
 
             var row = c1FlexGrid1.Rows[currentRow];
-            var erreichbarkeit = row["erreichbarkeit"] as string;
             var status = row["status"] as string;
             var tseIp = row["tseIp"] as string;
             var oldDeviceName = row["deviceName"] as string;
 
             var newDeviceName = this._tseConfigManager.GetCurrentPcName();
-
-            StorageInfo storageInfo = null;
 
             // Versuche zuerst einen DeviceName-Wechsel
             // Es kann passieren, dass der Admin eine TSE mit kaputtem PC-Zuordnung (siehe C++ / ebwww.dll) einem neuen PCName zuordnen möchte
@@ -749,7 +745,7 @@ namespace dorvaZa
 
             // The grid status was read under the old device name. Reachability under the new name
             // is only probed when that status is not "initialisiert", because || short-circuits.
-            if (string.Equals(status, "initialisiert", StringComparison.CurrentCultureIgnoreCase) || CheckErreichbarkeit(tseIp, newDeviceName, out storageInfo))
+            if (string.Equals(status, "initialisiert", StringComparison.CurrentCultureIgnoreCase) || CheckErreichbarkeit(tseIp, newDeviceName, out _))
             {
                 var adminPin = this._tseConfigManager.GetZuordnungByIpAdress(tseIp, newDeviceName).Value?.Pins?.AdminPin;
                 if (!IsAuthorizedExtended(ref adminPin))
@@ -1023,15 +1019,14 @@ namespace dorvaZa
                 var serial = zFromDb.Value.SerialNo;
                 var deviceName = zFromDb.Value.DeviceName;
 
-                StorageInfo storageInfo = null;
                 var status = string.Empty;
-                var erreichbar = CheckErreichbarkeit(tseIp, deviceName, out storageInfo);
+                var erreichbar = CheckErreichbarkeit(tseIp, deviceName, out var storageInfo);
 
                 if (erreichbar && storageInfo != null)
                 {
                     // Only LoadTses tells "außer Betrieb" apart; btnNew knows just the two other
                     // states.
-                    status = (TseHelper.IsTseInitialized(storageInfo) ? "initialisiert" : (TseHelper.IsTseDecommisioned(storageInfo) ? "außer Betrieb" : "nicht initialisiert"));
+                    status = TseHelper.IsTseInitialized(storageInfo) ? "initialisiert" : (TseHelper.IsTseDecommisioned(storageInfo) ? "außer Betrieb" : "nicht initialisiert");
 
                     if (TseHelper.TseNeedsSelfTest(storageInfo) && TseHelper.IsTseInitialized(storageInfo))
                     {
@@ -1086,7 +1081,7 @@ namespace dorvaZa
                         // A device name is filled in automatically only for the loopback IP, and
                         // only when the TSE answers under the current PC name. Every other entry
                         // asks the admin.
-                        if (CheckErreichbarkeit(tseIp, this._tseConfigManager.GetCurrentPcName(), out StorageInfo s) && string.Equals(tseIp, "127.0.0.1"))
+                        if (CheckErreichbarkeit(tseIp, this._tseConfigManager.GetCurrentPcName(), out _) && string.Equals(tseIp, "127.0.0.1"))
                         {
                             deviceName = this._tseConfigManager.GetCurrentPcName();
                         }
@@ -1193,7 +1188,7 @@ namespace dorvaZa
             var tseApi = new TseApiAsync();
             tseApi.InitApi(tseIp, deviceName, true);
             storageInfo = tseApi.GetStorageInfo().GetAwaiter().GetResult();
-            return (storageInfo != null);
+            return storageInfo != null;
         }
 
         /// <summary>
@@ -1206,7 +1201,7 @@ namespace dorvaZa
             var row = c1FlexGrid1.Rows.Add();
             row["tseIp"] = tseIp;
             row["deviceName"] = deviceName;
-            row["erreichbarkeit"] = (erreichbar ? "Verbunden" : "Nicht erreichbar");
+            row["erreichbarkeit"] = erreichbar ? "Verbunden" : "Nicht erreichbar";
             row["status"] = status;
             row["serialNo"] = serialNo;
             row["kassenZuordnung"] = string.IsNullOrEmpty(kassenBezeichnung) ? "unzugeordnet" : kassenBezeichnung;
