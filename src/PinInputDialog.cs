@@ -73,27 +73,25 @@ public class PinInputDialog : clsBnNETForm
             return;
         }
 
+        // Each value is encrypted separately, and all three are handed over together with the
+        // IP and device name.
+        var successfully = _tseConfigManager.SetPinsByIpAdress(_tseIp, HashHelper.EncryptPin(adminPin),
+            HashHelper.EncryptPin(timeAdminPin), HashHelper.EncryptPin(puk), _deviceName);
+
+        if (successfully)
         {
-            // Each value is encrypted separately, and all three are handed over together with the
-            // IP and device name.
-            var successfully = _tseConfigManager.SetPinsByIpAdress(_tseIp, HashHelper.EncryptPin(adminPin),
-                HashHelper.EncryptPin(timeAdminPin), HashHelper.EncryptPin(puk), _deviceName);
-
-            if (successfully)
-            {
-                MessageBox.Show(this, Properties.Resources.PINS_SUCCESSFULLY_SET, Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
-            }
-            else
-            {
-                // On failure the dialog stays open with its input and DialogResult stays Cancel.
-                MessageBox.Show(this, Properties.Resources.PINS_COULD_NOT_BE_SET, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return;
-            }
-
-            DialogResult = DialogResult.OK;
-            Close();
-            Dispose();
+            MessageBox.Show(this, Properties.Resources.PINS_SUCCESSFULLY_SET, Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
+        else
+        {
+            // On failure the dialog stays open with its input and DialogResult stays Cancel.
+            MessageBox.Show(this, Properties.Resources.PINS_COULD_NOT_BE_SET, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            return;
+        }
+
+        DialogResult = DialogResult.OK;
+        Close();
+        Dispose();
     }
 
     private void btnCancel_Click(object sender, EventArgs e)
